@@ -84,7 +84,7 @@ namespace PlayerExample
             pb.ToggleRotate.SendMessageOnToggleMethodName = "OnToggleRotation";
             pb.ItemCheckboxRotate = rotate.AddComponent<tk2dUIItem>();
             pb.ColliderCheckboxRotate = rotate.AddComponent<BoxCollider>();
-            pb.LabelButtonPlay = Button("Play", options.transform, pb.gameObject, "ButtonPlay").GetComponentInChildren<tk2dTextMesh>();
+            pb.LabelButtonPlay = ButtonLabel(Button("Play", options.transform, pb.gameObject, "ButtonPlay"));
             pb.GoButtonCustomPhoto = Button("Photo", options.transform, pb.gameObject, "ButtonCustomPhoto").gameObject;
             pb.GoButtonCustomCamera = Button("Camera", options.transform, pb.gameObject, "ButtonCustomCamera").gameObject;
             pb.GoButtonPreviewCustom = Go("PreviewCustom", options.transform);
@@ -116,11 +116,11 @@ namespace PlayerExample
             box.GoPanel = boxPanel.gameObject;
             box.LabelText = Label("Text", boxPanel, "");
             box.GoButtonOk = Button("Ok", boxPanel, box.gameObject, "ButtonOk").gameObject;
-            box.LabelButtonOk = box.GoButtonOk.GetComponentInChildren<tk2dTextMesh>();
+            box.LabelButtonOk = ButtonLabel(box.GoButtonOk.transform);
             box.GoButtonYes = Button("Yes", boxPanel, box.gameObject, "ButtonYes").gameObject;
-            box.LabelButtonYes = box.GoButtonYes.GetComponentInChildren<tk2dTextMesh>();
+            box.LabelButtonYes = ButtonLabel(box.GoButtonYes.transform);
             box.GoButtonNo = Button("No", boxPanel, box.gameObject, "ButtonNo").gameObject;
-            box.LabelButtonNo = box.GoButtonNo.GetComponentInChildren<tk2dTextMesh>();
+            box.LabelButtonNo = ButtonLabel(box.GoButtonNo.transform);
 
             main.TheBuyBehaviour = Go("BuyBehaviour", null).AddComponent<BuyBehaviour>();
             main.TheBuyBehaviour.GoWaiting = Go("BuyWaiting", null);
@@ -139,7 +139,7 @@ namespace PlayerExample
             PackItem item = pb.PrefabPackItem.GetComponent<PackItem>();
             item.SpriteStars = Go("Stars", item.transform).AddComponent<tk2dSprite>();
             item.TextProgress = Label("Progress", item.transform, "");
-            item.TextProgressShadow = Label("ProgressShadow", item.transform, "");
+            item.TextProgressShadow = Label("ProgressShadow", item.TextProgress.transform, "");
             item.GoButtonDelete = Button("Delete", item.transform, item.gameObject, "ButtonDelete").gameObject;
             pb.PrefabPackFeaturedGroup = Tile<PackFeaturedGroup>("PackFeaturedGroup").transform;
             PackFeaturedGroup featuredGroup = pb.PrefabPackFeaturedGroup.GetComponent<PackFeaturedGroup>();
@@ -150,7 +150,7 @@ namespace PlayerExample
             pb.PrefabPackManageHeader = Header("PackManageHeader");
             PackProgressHeader progressHeader = Go("PackProgressHeader", prefabs).AddComponent<PackProgressHeader>();
             progressHeader.LabelHeader = Label("Header", progressHeader.transform, "");
-            progressHeader.LabelButtonEdit = Button("Edit", progressHeader.transform, progressHeader.gameObject, "ButtonEdit").GetComponentInChildren<tk2dTextMesh>();
+            progressHeader.LabelButtonEdit = ButtonLabel(Button("Edit", progressHeader.transform, progressHeader.gameObject, "ButtonEdit"));
             progressHeader.GoButtonDeleteAll = Button("DeleteAll", progressHeader.transform, progressHeader.gameObject, "ButtonDeleteAll").gameObject;
             pb.PrefabPackProgressHeader = progressHeader.transform;
             PackFeatured featured = Go("PackFeatured", prefabs).AddComponent<PackFeatured>();
@@ -205,6 +205,11 @@ namespace PlayerExample
             button.SendMessageOnClickMethodName = method;
             Label(name + "Label", button.transform, name);
             return button;
+        }
+
+        static tk2dTextMesh ButtonLabel(Component button)
+        {
+            return button.transform.GetChild(0).GetComponent<tk2dTextMesh>();
         }
 
         static T Tile<T>(string name) where T : PackBase

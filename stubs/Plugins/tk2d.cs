@@ -29,6 +29,8 @@ public class tk2dSprite : MonoBehaviour
 
 public class tk2dUIItem : MonoBehaviour
 {
+    // A copy made by Instantiate starts with no listeners, as in Unity.
+    [field: NonSerialized]
     public event Action OnClick;
     public GameObject sendMessageTarget;
     public string SendMessageOnClickMethodName = "";
@@ -65,6 +67,8 @@ public class tk2dUIToggleControl : MonoBehaviour
 
 public class tk2dUIScrollbar : MonoBehaviour
 {
+    // A copy made by Instantiate starts with no listeners, as in Unity.
+    [field: NonSerialized]
     public event Action<tk2dUIScrollbar> OnScroll;
     public GameObject sendMessageTarget;
     public string SendMessageOnScrollMethodName = "";
@@ -169,7 +173,7 @@ public class tk2dUIScrollableArea : MonoBehaviour
 
     public void SortChildrenList()
     {
-        SortedChildren.Clear();
+        SortedChildren = new List<Transform>(); // a copy made by Instantiate must not share the list
         if (contentContainer == null)
             return;
         Transform t = contentContainer.transform;

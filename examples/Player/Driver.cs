@@ -38,7 +38,11 @@ namespace PlayerExample
             for (int i = 0; i < frames; i++)
             {
                 Player.Frame();
-                Thread.Sleep(realTime ? (int)(Player.FrameStep * 1000) : 1);
+                if (realTime)
+                    Thread.Sleep((int)(Player.FrameStep * 1000));
+                // Off real time, a frame waits for the web requests it started.
+                for (int wait = 0; !realTime && Player.Downloads > 0 && wait < 5000; wait++)
+                    Thread.Sleep(1);
             }
         }
 

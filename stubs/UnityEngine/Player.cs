@@ -50,6 +50,14 @@ namespace UnityEngine
             Hosts.Clear();
         }
 
+        internal static int downloads;
+
+        // Web requests still under way, so a host can wait for them.
+        public static int Downloads
+        {
+            get { return downloads; }
+        }
+
         // All live objects in creation order.
         public static IEnumerable<GameObject> Objects
         {

@@ -98,7 +98,12 @@ namespace UnityEngine
             }
             if (Player.Hosts.TryGetValue(uri.Host, out string mapped))
                 url = "http://" + mapped + uri.PathAndQuery;
-            Task.Run(() => Fetch(url, content));
+            Interlocked.Increment(ref Player.downloads);
+            Task.Run(async () =>
+            {
+                await Fetch(url, content);
+                Interlocked.Decrement(ref Player.downloads);
+            });
         }
 
         async Task Fetch(string url, HttpContent content)

@@ -713,6 +713,7 @@ public class NorvitiaAdSystem : MonoBehaviour
             else
                 AfterInterstitial();
         }
+        isLoadingInterstitial = false;
         timeRequestedInterstitial = 0;
     }
 

@@ -56,7 +56,7 @@ namespace PlayerExample
             pb.Scrollbar = Go("Scrollbar", pb.GoPacksList.transform).AddComponent<tk2dUIScrollbar>();
             Aim(pb.Scrollbar, pb.gameObject, "OnScroll");
             pb.ScrollableArea.scrollBar = pb.Scrollbar;
-            pb.ScrollHelper = Go("ScrollHelper", pb.GoPacksList.transform).AddComponent<ScrollHelperBehavior>();
+            pb.ScrollHelper = Go("ScrollHelper", panel).AddComponent<ScrollHelperBehavior>();
             pb.ScrollHelper.GoScrollbar = pb.Scrollbar.gameObject;
             pb.GoLabelAllBought = Label("AllBought", pb.GoPacksList.transform, "All packs bought").gameObject;
 

@@ -67,6 +67,7 @@ namespace PlayerExample
             pb.GoSpritePreview = Picture("Preview", options.transform, pb.MaterialPackPreview).gameObject;
             pb.GoPreviewShadow = Picture("Shadow", options.transform, pb.MaterialPackShadow).gameObject;
             pb.TransformWaiting = Go("Waiting", options.transform).transform;
+            pb.TransformWaiting.gameObject.SetActive(false);
             pb.LabelMessage = Label("Message", options.transform, "");
             pb.LabelDescription = Label("Description", options.transform, "");
             pb.LabelSize = Label("Size", options.transform, "");

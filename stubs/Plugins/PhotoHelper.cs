@@ -33,8 +33,8 @@ namespace com.norvitia.android.plugins.photohelper
 
         public long getFreeDiskSpace()
         {
-            string root = Path.GetPathRoot(Path.GetFullPath(Application.persistentDataPath));
-            return new DriveInfo(root).AvailableFreeSpace;
+            // A folder, not its path root: on Linux the root can be another file system than the folder's.
+            return new DriveInfo(Path.GetFullPath(Application.persistentDataPath)).AvailableFreeSpace;
         }
 
         public void shareWithNativeShareIntent(string text, string subject, string chooserText, string pathToImage)

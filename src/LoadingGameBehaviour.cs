@@ -42,4 +42,10 @@ public class LoadingGameBehaviour : NorvitiaPanel
     {
         SceneMain.Instance.ThePuzzle.Activate();
     }
+
+    // The loading screen's cancel button: back to the puzzle's options, and a later Play downloads again.
+    public void ButtonCancel()
+    {
+        SceneMain.Instance.ThePacksBehaviour.CancelDownloadTextureMain();
+    }
 }

@@ -106,6 +106,7 @@ namespace PlayerExample
             main.TransformPanelLoadingGame = Panel("PanelLoadingGame", scene);
             scene.Loading = main.TheLoadingGameBehaviour = Go("LoadingGameBehaviour", null).AddComponent<LoadingGameBehaviour>();
             scene.Loading.LabelProgress = Label("Progress", main.TransformPanelLoadingGame, "");
+            Button("Cancel", main.TransformPanelLoadingGame, scene.Loading.gameObject, "ButtonCancel");
             main.TransformPanelPuzzle = Panel("PanelPuzzle", scene);
             scene.Puzzle = main.ThePuzzle = Go("Puzzle", null).AddComponent<Puzzle>();
             scene.Puzzle.SpritePuzzle = Picture("Picture", main.TransformPanelPuzzle, new Material("Puzzle"));

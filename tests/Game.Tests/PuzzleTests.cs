@@ -112,6 +112,9 @@ namespace Game.Tests
 
             File.Copy(Path.Combine(SampleContent, picture), Path.Combine(content, picture));
             Game.Tap("Play");
+            Game.Tap("Cancel");
+            Assert.True(Packs.GoGameOptions.activeInHierarchy);
+            Game.Tap("Play");
             Assert.Contains("PanelLoadingGame\n  Progress \"0%\"", Game.Screen());
             Game.Run(1);
             Assert.Contains("Title \"sample-002\"", Game.Screen());

@@ -26,8 +26,6 @@ namespace Server
 
         public int Port { get; set; }
         public string Url => "http://127.0.0.1:" + Port + "/";
-        /// <summary>Error reports logged since Start; the last report's number.</summary>
-        public int ReportCount => reports;
 
         public void Start()
         {

@@ -246,8 +246,6 @@ namespace UnityEngine
 
         static void Emit(string condition, string stackTrace, LogType type)
         {
-            if (Player.Verbose)
-                Console.Error.WriteLine("[" + type + "] " + condition + (type == LogType.Exception ? Environment.NewLine + stackTrace : ""));
             Application.Raise(condition, stackTrace, type);
         }
     }

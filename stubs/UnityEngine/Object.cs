@@ -198,21 +198,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            return (T)(object)FindInChildren(typeof(T));
-        }
-
-        Component FindInChildren(Type type)
-        {
-            if (!activeInHierarchy)
-                return null;
-            Component found = GetComponent(type);
-            for (int i = 0; found is null && i < trans.children.Count; i++)
-                found = trans.children[i].gameObject.FindInChildren(type);
-            return found;
-        }
-
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));
@@ -298,11 +283,6 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             return owner.GetComponent(type);
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            return owner.GetComponentInChildren<T>();
         }
 
         public void SendMessage(string methodName, object value = null)
@@ -430,11 +410,6 @@ namespace UnityEngine
         public void StopCoroutine(string methodName)
         {
             Player.StopCoroutines(this, methodName);
-        }
-
-        public void StopAllCoroutines()
-        {
-            Player.StopCoroutines(this, null);
         }
     }
 

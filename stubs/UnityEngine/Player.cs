@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         public static float FrameStep = 1f / 30f;
         public static bool Paused;
-        public static bool Verbose;
         public static RuntimePlatform Platform;
         public static bool Offline;
         public static string DataPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "standin-data-" + Guid.NewGuid().ToString("N"))).FullName;
@@ -56,12 +55,6 @@ namespace UnityEngine
         public static int Downloads
         {
             get { return downloads; }
-        }
-
-        // All live objects in creation order.
-        public static IEnumerable<GameObject> Objects
-        {
-            get { return objects.ToArray(); }
         }
 
         public static void Reset()

@@ -141,12 +141,6 @@ namespace UnityEngine
             if (makeNoLongerReadable)
                 readable = false;
         }
-
-        public bool Resize(int width, int height)
-        {
-            Allocate(width, height);
-            return true;
-        }
     }
 
     public class Material : Object

@@ -46,8 +46,6 @@ public class PackDataGroup : PackDataBase
     {
         get
         {
-            if (Globals.TheOptions == null)
-                return false;
             string[] boughtPacks = Globals.TheOptions.BoughtPacks.Split(new char[] { '|' }, System.StringSplitOptions.RemoveEmptyEntries);
             return System.Array.IndexOf(boughtPacks, ID) != -1;
         }
@@ -55,16 +53,12 @@ public class PackDataGroup : PackDataBase
 
     public override void Load(bool checkIcloud)
     {
-        if (Globals.TheSavegame == null)
-            return;
         IsShown = Globals.TheSavegame.save.GetInt("g." + ID + ".shown", IsShown ? 1 : 0) != 0;
         IsNew = Globals.TheSavegame.save.GetInt("g." + ID + ".new", IsNew ? 1 : 0) != 0;
     }
 
     public override void Save()
     {
-        if (Globals.TheSavegame == null)
-            return;
         Globals.TheSavegame.save.SetInt("g." + ID + ".shown", IsShown ? 1 : 0);
         Globals.TheSavegame.save.SetInt("g." + ID + ".new", IsNew ? 1 : 0);
     }

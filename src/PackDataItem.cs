@@ -22,7 +22,7 @@ public class PackDataItem : PackDataBase
     public override void Load(bool checkIcloud)
     {
         Clear();
-        if (Globals.TheSavegame == null || string.IsNullOrEmpty(ID))
+        if (string.IsNullOrEmpty(ID))
             return;
         ApplySaveInt(Globals.TheSavegame.save.GetInt(GetSaveKey(), 0));
     }
@@ -30,7 +30,7 @@ public class PackDataItem : PackDataBase
     // An item with nothing earned keeps no key, as an absent key reads as 0.
     public override void Save()
     {
-        if (Globals.TheSavegame == null || string.IsNullOrEmpty(ID))
+        if (string.IsNullOrEmpty(ID))
             return;
         int value = (Completed ? 8 : 0) | (CompletedStars[0] ? 1 : 0) | (CompletedStars[1] ? 2 : 0) | (CompletedStars[2] ? 4 : 0);
         if (value == 0)
@@ -74,7 +74,6 @@ public class PackDataItem : PackDataBase
 
     public void ClearSave()
     {
-        if (Globals.TheSavegame != null)
-            Globals.TheSavegame.save.DeleteKey(GetSaveKey());
+        Globals.TheSavegame.save.DeleteKey(GetSaveKey());
     }
 }

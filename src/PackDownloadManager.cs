@@ -14,10 +14,10 @@ public class PackDownloadManager : MonoBehaviour
 
     public void DownloadItem(string url, PackDataBase pdb, bool isPreview, bool isFeatured, bool isRecommended, bool b2, bool b3, Action<PackDataBase> onComplete, Action onFailed, Action<float> onUpdate)
     {
-        StartCoroutine(ThreadDownloadItem(url, pdb, isPreview, isFeatured, isRecommended, onComplete, onFailed, onUpdate));
+        StartCoroutine(ThreadDownloadItem(url, pdb, isPreview, isFeatured, onComplete, onFailed, onUpdate));
     }
 
-    IEnumerator ThreadDownloadItem(string url, PackDataBase pdb, bool isPreview, bool isFeatured, bool isRecommended, Action<PackDataBase> onComplete, Action onFailed, Action<float> onUpdate)
+    IEnumerator ThreadDownloadItem(string url, PackDataBase pdb, bool isPreview, bool isFeatured, Action<PackDataBase> onComplete, Action onFailed, Action<float> onUpdate)
     {
         string cachedPath = GetCachedPath(url);
         Texture2D texture = null;
@@ -56,9 +56,7 @@ public class PackDownloadManager : MonoBehaviour
             WriteCachedFile(cachedPath, bytes);
         }
 
-        if (isRecommended)
-            pdb.TextureRecommended = texture;
-        else if (isFeatured)
+        if (isFeatured)
             pdb.TextureFeatured = texture;
         else if (isPreview)
             pdb.TexturePreview = texture;

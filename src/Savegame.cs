@@ -46,22 +46,6 @@ public class SaveData
         values[key] = value.ToString(CultureInfo.InvariantCulture);
     }
 
-    public string GetString(string key, string defaultValue)
-    {
-        string value;
-        return values.TryGetValue(key, out value) ? value : defaultValue;
-    }
-
-    public void SetString(string key, string value)
-    {
-        values[key] = value ?? "";
-    }
-
-    public bool HasKey(string key)
-    {
-        return values.ContainsKey(key);
-    }
-
     public void DeleteKey(string key)
     {
         values.Remove(key);
@@ -115,7 +99,6 @@ public class SaveData
         return result;
     }
 
-    // Written to a temporary file first, so a crash while saving never leaves half a file.
     public static void WriteFile(string path, Dictionary<string, string> values)
     {
         try
@@ -126,9 +109,7 @@ public class SaveData
                 sb.Append(Escape(pair.Key)).Append('=').Append(Escape(pair.Value ?? "")).Append('\n');
             }
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            string temporaryPath = path + ".tmp";
-            File.WriteAllText(temporaryPath, sb.ToString());
-            File.Move(temporaryPath, path, true);
+            File.WriteAllText(path, sb.ToString());
         }
         catch (Exception e)
         {

@@ -61,8 +61,7 @@ public class SceneMain : MonoBehaviour
 
         packs.Activate();
 
-        if (NorvitiaAdSystem.Instance != null)
-            NorvitiaAdSystem.Instance.Setup();
+        NorvitiaAdSystem.Instance.Setup();
 
         StartCoroutine(ThreadLoadServerFiles(wasFirstLaunch));
     }
@@ -107,7 +106,7 @@ public class SceneMain : MonoBehaviour
             packs.lastScrollPosition = returnScroll;
         }
 
-        if (texts[0] != null && NorvitiaAdSystem.Instance != null)
+        if (texts[0] != null)
             NorvitiaAdSystem.Instance.ShowStartupInterstitial(wasFirstLaunch);
     }
 
@@ -142,8 +141,6 @@ public class SceneMain : MonoBehaviour
 
     private void Save()
     {
-        if (Globals.TheOptions == null)
-            return;
         ThePacksBehaviour.Save();
         Globals.Save();
     }

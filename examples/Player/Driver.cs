@@ -1,5 +1,6 @@
 // The engine's part: runs the built scene and carries out a user's commands on it.
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Text;
@@ -35,11 +36,15 @@ namespace PlayerExample
         public void Run(float seconds, bool realTime = false)
         {
             int frames = Math.Max(1, (int)(seconds / Player.FrameStep));
+            Stopwatch clock = Stopwatch.StartNew();
             for (int i = 0; i < frames; i++)
             {
                 Player.Frame();
-                if (realTime)
-                    Thread.Sleep((int)(Player.FrameStep * 1000));
+                // In real time each frame ends at its due time on the clock, and the last one no
+                // sooner than the seconds given.
+                double due = i + 1 < frames ? (i + 1) * Player.FrameStep : seconds;
+                while (realTime && clock.Elapsed.TotalSeconds < due)
+                    Thread.Sleep(Math.Max(1, (int)((due - clock.Elapsed.TotalSeconds) * 1000)));
                 // Off real time, a frame waits for the web requests it started.
                 for (int wait = 0; !realTime && Player.Downloads > 0 && wait < 5000; wait++)
                     Thread.Sleep(1);

@@ -3,9 +3,9 @@ using System;
 
 namespace Prime31
 {
-    public enum AdMobAndroidAd { phone320x50, tablet300x250, tablet468x60, tablet728x90, smartBanner }
+    public enum AdMobAndroidAd { phone320x50 }
 
-    public enum AdMobAdPlacement { TopLeft, TopCenter, TopRight, Centered, BottomLeft, BottomCenter, BottomRight }
+    public enum AdMobAdPlacement { BottomCenter }
 
     public static class AdMob
     {

@@ -7,7 +7,6 @@ public class tk2dTextMesh : MonoBehaviour
 {
     public string text = "";
     public int maxChars = 16;
-    public Color color = Color.white;
 
     // The real component rebuilds its mesh here; the stand-in has no mesh to rebuild.
     public void Commit()
@@ -29,17 +28,12 @@ public class tk2dSprite : MonoBehaviour
 
 public class tk2dUIItem : MonoBehaviour
 {
-    // A copy made by Instantiate starts with no listeners, as in Unity.
-    [field: NonSerialized]
-    public event Action OnClick;
     public GameObject sendMessageTarget;
     public string SendMessageOnClickMethodName = "";
 
     // What a tap on the button does.
     public void SimulateClick()
     {
-        if (OnClick != null)
-            OnClick();
         if (sendMessageTarget != null && !string.IsNullOrEmpty(SendMessageOnClickMethodName))
             sendMessageTarget.SendMessage(SendMessageOnClickMethodName);
     }

@@ -9,7 +9,7 @@ using System.Threading;
 
 namespace Server
 {
-    /// <summary>One HttpListener on 127.0.0.1. Port 0 (the default) picks a free port in Start.</summary>
+    /// <summary>One HttpListener on 127.0.0.1, on a free port that Start picks.</summary>
     public class ContentServer : IDisposable
     {
         readonly string root, logFile;
@@ -24,19 +24,18 @@ namespace Server
             this.logFile = Path.GetFullPath(logFile);
         }
 
-        public int Port { get; set; }
-        public string Url => "http://127.0.0.1:" + Port + "/";
+        public int Port { get; private set; }
 
         public void Start()
         {
             if (listener != null) return;
             for (int attempt = 0; listener == null; attempt++)
             {
-                int port = Port != 0 ? Port : FreePort();
+                int port = FreePort();
                 var l = new HttpListener();
                 l.Prefixes.Add("http://127.0.0.1:" + port + "/");
                 try { l.Start(); listener = l; Port = port; }
-                catch (HttpListenerException) when (Port == 0 && attempt < 5) { l.Close(); } // port taken meanwhile
+                catch (HttpListenerException) when (attempt < 5) { l.Close(); } // port taken meanwhile
             }
             var current = listener;
             thread = new Thread(() =>

@@ -31,11 +31,6 @@ namespace UnityEngine
             return !(a == b);
         }
 
-        public static implicit operator bool(Object o)
-        {
-            return o != null;
-        }
-
         public override bool Equals(object other)
         {
             return base.Equals(other);
@@ -46,20 +41,8 @@ namespace UnityEngine
             return base.GetHashCode();
         }
 
-        public override string ToString()
-        {
-            return name + " (" + GetType().FullName + ")";
-        }
-
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Instantiate((Object)original);
-        }
-
         public static Object Instantiate(Object original)
         {
-            if (original is Material material)
-                return new Material(material) { name = material.name + "(Clone)" };
             GameObject source = original is Component component ? component.gameObject : original as GameObject;
             if (source == null)
                 throw new ArgumentException("The Object you want to instantiate is null.");
@@ -125,25 +108,8 @@ namespace UnityEngine
             return null;
         }
 
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return (T)FindObjectOfType(typeof(T));
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
-        }
-
-        public static void Destroy(Object obj)
-        {
-            if (obj is GameObject go)
-                Player.DestroyTree(go);
-            else if (obj is Transform)
-                Debug.LogError("Destroying the transform component is not allowed.");
-            else if (obj is Component c)
-                Player.DestroyComponent(c);
-            else if (obj is not null)
-                obj.destroyed = true;
         }
     }
 
@@ -279,16 +245,6 @@ namespace UnityEngine
         {
             return owner.GetComponent<T>();
         }
-
-        public Component GetComponent(Type type)
-        {
-            return owner.GetComponent(type);
-        }
-
-        public void SendMessage(string methodName, object value = null)
-        {
-            owner.SendMessage(methodName, value);
-        }
     }
 
     public class Transform : Component
@@ -306,7 +262,6 @@ namespace UnityEngine
         public Vector3 position
         {
             get { return parentTransform is null ? localPosition : parentTransform.position + localPosition; }
-            set { localPosition = parentTransform is null ? value : value - parentTransform.position; }
         }
 
         public Vector3 localEulerAngles
@@ -355,36 +310,10 @@ namespace UnityEngine
         {
             return children[index];
         }
-
-        public Transform Find(string n)
-        {
-            Transform t = this;
-            foreach (string part in n.Split('/'))
-            {
-                t = t.children.Find(c => c.name == part);
-                if (t is null)
-                    return null;
-            }
-            return t;
-        }
     }
 
     public class Behaviour : Component
     {
-        bool isEnabled = true;
-
-        public bool enabled
-        {
-            get { return isEnabled; }
-            set
-            {
-                if (isEnabled == value)
-                    return;
-                isEnabled = value;
-                if (this is MonoBehaviour b)
-                    Player.Sync(b);
-            }
-        }
     }
 
     public class MonoBehaviour : Behaviour
@@ -418,8 +347,6 @@ namespace UnityEngine
         Material shared;
         [NonSerialized] bool ownsMaterial;
 
-        public bool enabled { get; set; } = true;
-
         public Material sharedMaterial
         {
             get { return shared; }
@@ -452,7 +379,6 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        public bool enabled { get; set; } = true;
     }
 
     public class BoxCollider : Collider

@@ -231,13 +231,12 @@ namespace UnityEngine
                 Call(b, "Awake", null);
                 active = !b.destroyed && b.gameObject.activeInHierarchy;
             }
-            bool on = active && b.enabled;
-            if (on && !b.live)
+            if (active && !b.live)
             {
                 b.live = true;
                 Call(b, "OnEnable", null);
             }
-            else if (!on && b.live)
+            else if (!active && b.live)
             {
                 b.live = false;
                 Call(b, "OnDisable", null);
@@ -376,11 +375,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-
-        public float progress
-        {
-            get { return isDone ? 1f : 0f; }
-        }
     }
 
     // A running coroutine: a stack of nested enumerators and what the top one waits for.
@@ -409,8 +403,6 @@ namespace UnityEngine
             {
                 case WaitForSeconds _:
                     return Player.time >= resumeTime;
-                case Coroutine c:
-                    return c.done;
                 case AsyncOperation a:
                     return a.isDone;
                 case WWW w:

@@ -23,7 +23,6 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         byte[] rgba;
-        bool readable = true;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
         {
@@ -57,7 +56,6 @@ namespace UnityEngine
             catch (Exception)
             {
             }
-            readable = true;
             if (image == null)
             {
                 Allocate(8, 8);
@@ -73,12 +71,6 @@ namespace UnityEngine
             return true;
         }
 
-        void CheckReadable()
-        {
-            if (!readable)
-                throw new UnityException("Texture '" + name + "' is not readable, the texture memory can not be accessed from scripts.");
-        }
-
         Color Pixel(int i)
         {
             int o = i * 4;
@@ -87,7 +79,6 @@ namespace UnityEngine
 
         public Color[] GetPixels(int miplevel = 0)
         {
-            CheckReadable();
             var colors = new Color[width * height];
             for (int i = 0; i < colors.Length; i++)
                 colors[i] = Pixel(i);
@@ -96,7 +87,6 @@ namespace UnityEngine
 
         public void SetPixels(Color[] colors, int miplevel = 0)
         {
-            CheckReadable();
             if (colors == null || colors.Length < width * height)
                 throw new ArgumentException("Array size must be at least width*height");
             for (int i = 0; i < width * height; i++)
@@ -117,7 +107,6 @@ namespace UnityEngine
         // Coordinates outside the texture are clamped.
         public Color GetPixel(int x, int y)
         {
-            CheckReadable();
             return Pixel(Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1));
         }
 
@@ -138,15 +127,12 @@ namespace UnityEngine
 
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false)
         {
-            if (makeNoLongerReadable)
-                readable = false;
         }
     }
 
     public class Material : Object
     {
         public Texture mainTexture { get; set; }
-        public Color color { get; set; } = Color.white;
 
         public Material(string name)
         {
@@ -157,7 +143,6 @@ namespace UnityEngine
         {
             name = source.name;
             mainTexture = source.mainTexture;
-            color = source.color;
         }
     }
 
@@ -185,16 +170,6 @@ namespace UnityEngine
     // Reads <build output>/Resources/<path>.bytes or .txt as a TextAsset.
     public static class Resources
     {
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
-        }
-
-        public static T Load<T>(string path) where T : Object
-        {
-            return Load(path, typeof(T)) as T;
-        }
-
         public static Object Load(string path, Type systemTypeInstance)
         {
             if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))

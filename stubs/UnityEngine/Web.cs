@@ -68,16 +68,6 @@ namespace UnityEngine
             get { return Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); }
         }
 
-        public Texture2D texture
-        {
-            get
-            {
-                var t = new Texture2D(2, 2);
-                t.LoadImage(bytes);
-                return t;
-            }
-        }
-
         public void Dispose()
         {
             cancel.Cancel();

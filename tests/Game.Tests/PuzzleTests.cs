@@ -163,7 +163,7 @@ namespace Game.Tests
                 File.WriteAllText(Path.Combine(Data, "puzzles/daily", daily + ".jpg"), "cached");
             Start(Content("daily.txt", Date(0) + "=Harbour lights at dawn\n"));
             Assert.Equal("custom-daily-" + Date(0), Packs.DailyPackDataItem.ID);
-            Assert.False(Globals.TheSavegame.save.HasKey("s.p." + old));
+            Assert.False(Globals.TheSavegame.save.values.ContainsKey("s.p." + old));
             Assert.False(File.Exists(Path.Combine(Data, "puzzles/daily", old + ".jpg")));
             Assert.True(File.Exists(Path.Combine(Data, "puzzles/daily", kept + ".jpg")));
             Assert.True(File.Exists(Path.Combine(Data, "puzzles/daily", today + ".jpg")));
@@ -192,12 +192,12 @@ namespace Game.Tests
             Assert.Contains("DeleteAll [tap]", screen);
             Tap("Delete");
             Assert.Equal("sample-002|", Globals.TheOptions.InProgress);
-            Assert.False(Globals.TheSavegame.save.HasKey("s.s.sample-001.progress"));
-            Assert.False(Globals.TheSavegame.save.HasKey("s.s.sample-001.state"));
+            Assert.False(Globals.TheSavegame.save.values.ContainsKey("s.s.sample-001.progress"));
+            Assert.False(Globals.TheSavegame.save.values.ContainsKey("s.s.sample-001.state"));
             Assert.DoesNotContain("40%", Game.Screen());
             Tap("DeleteAll");
             Assert.Equal("", Globals.TheOptions.InProgress);
-            Assert.False(Globals.TheSavegame.save.HasKey("s.s.sample-002.progress"));
+            Assert.False(Globals.TheSavegame.save.values.ContainsKey("s.s.sample-002.progress"));
             Assert.Null(Packs.CurrentPackDataGroup);
             Assert.DoesNotContain("Continue Playing", Game.Screen());
         }
@@ -214,8 +214,8 @@ namespace Game.Tests
             Tap("Back");
             Tap("Sample");
             Assert.DoesNotContain("puzzle-stars", Game.Screen());
-            Assert.False(Globals.TheSavegame.save.HasKey("s.p.sample-001"));
-            Assert.False(Globals.TheSavegame.save.HasKey("s.p." + Packs.DailyPackDataItem.ID));
+            Assert.False(Globals.TheSavegame.save.values.ContainsKey("s.p.sample-001"));
+            Assert.False(Globals.TheSavegame.save.values.ContainsKey("s.p." + Packs.DailyPackDataItem.ID));
             Assert.False(Packs.DailyPackDataItem.Completed);
 
             Packs.SetPuzzleSizeIndex(8);

@@ -340,7 +340,9 @@ public class NorvitiaAdSystem : MonoBehaviour
     {
         if (!ironsourceInterstitialInit)
         {
-            CallNextAdSystem(AD_SYSTEM_IRONSOURCE);
+            // From a random slot it goes on from the slot, as a failed load does; from its own name
+            // the slot would pick it again without end.
+            CallNextAdSystem(lastAdSystem == AD_SYSTEM_RANDOM ? AD_SYSTEM_RANDOM : AD_SYSTEM_IRONSOURCE);
             return;
         }
 
@@ -369,7 +371,7 @@ public class NorvitiaAdSystem : MonoBehaviour
     {
         if (!AdMobAndroid.isInitialized)
         {
-            CallNextAdSystem(AD_SYSTEM_ADMOB);
+            CallNextAdSystem(lastAdSystem == AD_SYSTEM_RANDOM ? AD_SYSTEM_RANDOM : AD_SYSTEM_ADMOB);
             return;
         }
 
@@ -573,7 +575,8 @@ public class NorvitiaAdSystem : MonoBehaviour
                 }
             }
         }
-        isShowingBannerAd = true;
+        // Before the SDK is up nothing is shown, so a later call tries again.
+        isShowingBannerAd = AdMobAndroid.isInitialized;
         canShowBannerAd = setCanShowBannerAd;
     }
 
@@ -621,11 +624,12 @@ public class NorvitiaAdSystem : MonoBehaviour
         Debug.Log("eventIronsourceInterstitialInitFailEvent: " + error);
         ironsourceHasRunInit = true;
         ironsourceInterstitialInit = false;
-        // A queued startup ad is released through the failure path once init has failed.
+        // A queued startup ad is asked for once init has failed: the uninitialized ironSource then
+        // passes it on to the next system.
         if (queuedStartupInterstitial)
         {
             queuedStartupInterstitial = false;
-            FailedLoadInterstitial(AD_SYSTEM_IRONSOURCE);
+            ShowInterstitial();
         }
     }
 

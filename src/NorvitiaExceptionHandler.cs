@@ -114,5 +114,6 @@ public class NorvitiaExceptionHandler : MonoBehaviour
 
 		if (www != null && string.IsNullOrEmpty(www.error))
 			result = "Logged! " + www.text;
+		www.Dispose();
 	}
 }

@@ -1951,6 +1951,9 @@ public class PacksBehaviour : com.norvitia.global.NorvitiaPanel
         {
             if (CurrentPackDataItem != null)
                 CurrentPackDataItem.SetSaveInt(-1);
+            // Cleared as in ShowPuzzle, so that an earlier puzzle's finished download can't keep the
+            // photo out.
+            isLoadingGame = false;
             OnCompleteDownloadPackItem(CurrentPackDataItem);
         }
 

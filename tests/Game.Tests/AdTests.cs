@@ -174,6 +174,11 @@ namespace Game.Tests
             // Nothing to pick: the empty pick goes to AdMob.
             Ask("random");
             Assert.Equal("admob", Shown());
+            // An uninitialized pick goes on from the slot too: the end, not the same pick again.
+            Launch(() => Player.Offline = true);
+            Player.Offline = false;
+            Ask("ironsource,random");
+            Assert.Null(Shown());
         }
 
         [Fact]

@@ -140,6 +140,10 @@ namespace Game.Tests
 
             Restart(content);
             Globals.TheOptions.KulKar = true; // the upgraded branch
+            Tap("Sample");
+            Tap("A quiet lake at sunrise"); // its picture comes in while its options show
+            Tap("Back");
+            Tap("Back");
             Tap("Your Photo");
             Assert.Contains("Camera [tap]", Game.Screen());
             Tap("Play");
@@ -148,9 +152,10 @@ namespace Game.Tests
             PhotoHelper.PhotosFolder = SampleContent + "/puzzles/sample";
             Tap("Photo");
             Assert.Contains("Preview picture=", Game.Screen());
+            Texture2D photo = Packs.CustomPackDataItem.TextureMain;
             Tap("Play");
             Assert.Contains("Title \"custom\"", Game.Screen());
-            Assert.NotNull(Game.Scene.Puzzle.TexturePuzzle);
+            Assert.Same(photo, Game.Scene.Puzzle.TexturePuzzle);
         }
 
         [Fact]

@@ -1202,10 +1202,9 @@ public class PacksBehaviour : com.norvitia.global.NorvitiaPanel
 
                 }
             }
-            // The multiplier PACK_GROUP_HEADER_HEIGHT is 100, so this is the share of earned stars
-            // as a percentage. For example, 12 puzzles with 18 of 36 stars gives 18 / 36 * 100 =
-            // 50, shown as "50%". Below 1 the label stays empty.
-            percentage = (int)((float)percentage / (pdg.ListChildren.Count * 3) * PACK_GROUP_HEADER_HEIGHT);
+            // The share of earned stars as a percentage. For example, 12 puzzles with 18 of 36
+            // stars gives 18 / 36 * 100 = 50, shown as "50%". Below 1 the label stays empty.
+            percentage = (int)((float)percentage / (pdg.ListChildren.Count * 3) * 100f);
             if (percentage >= 1)
             {
                 free = percentage.ToString() + "%";
@@ -1524,7 +1523,7 @@ public class PacksBehaviour : com.norvitia.global.NorvitiaPanel
 
         // Stores the scroll value times 100 as an int, so two decimals survive. For example, 0.437
         // is stored as 43 and restored as 0.43. The value -1 means nothing is stored.
-        previousScrollbarPosition =(int)(Scrollbar.Value * PACK_GROUP_HEADER_HEIGHT);
+        previousScrollbarPosition =(int)(Scrollbar.Value * 100f);
 
         // Puzzles opened from the progress list skip the options screen and start downloading and
         // playing at once.
@@ -2005,9 +2004,8 @@ public class PacksBehaviour : com.norvitia.global.NorvitiaPanel
         ShowList(CurrentPackDataGroup);
         if (previousScrollbarPosition != -1)
         {
-            // Dividing by the float constant 100 turns the stored int back into the 0..1 scroll
-            // value.
-            Scrollbar.Value = previousScrollbarPosition / PACK_GROUP_HEADER_HEIGHT;
+            // Dividing by 100f turns the stored int back into the 0..1 scroll value.
+            Scrollbar.Value = previousScrollbarPosition / 100f;
             previousScrollbarPosition = -1;
         }
     }
@@ -2820,9 +2818,8 @@ public class PacksBehaviour : com.norvitia.global.NorvitiaPanel
     {
         if (rotateWaiting && TransformWaiting != null)
         {
-            // PACK_PREMIUM_GROUP_HEADER_HEIGHT is 360, so the waiting spinner turns once per
-            // second.
-            TransformWaiting.Rotate(-Vector3.forward * PACK_PREMIUM_GROUP_HEADER_HEIGHT * Time.deltaTime);
+            // 360 degrees a second: the waiting spinner turns once per second.
+            TransformWaiting.Rotate(-Vector3.forward * 360f * Time.deltaTime);
         }
     }
 

@@ -62,7 +62,7 @@ public class NorvitiaAdSystem : MonoBehaviour
     {
         // Kept across scene loads so the SDK event subscriptions made in Setup and the ad state
         // stay alive.
-        DontDestroyOnLoad(base.gameObject);
+        DontDestroyOnLoad(gameObject);
     }
 
 
@@ -504,8 +504,7 @@ public class NorvitiaAdSystem : MonoBehaviour
 
     private void FailedLoadInterstitial(string fromAdSystem)
     {
-        float currentTime = Time.time;
-        float timeSpent = currentTime - timeRequestedInterstitial;
+        float timeSpent = Time.time - timeRequestedInterstitial;
         isLoadingInterstitial = false;
         if (showInterstitialAfterLoad)
         {
@@ -636,8 +635,7 @@ public class NorvitiaAdSystem : MonoBehaviour
     void eventIronsourceInterstitialReadyEvent()
     {
         Debug.Log("eventIronsourceInterstitialReadyEvent");
-        float currentTime = Time.time;
-        float timeSpent = currentTime - timeRequestedInterstitial;
+        float timeSpent = Time.time - timeRequestedInterstitial;
         ironsourceCachedInterstitial = true;
         if (showInterstitialAfterLoad)
         {
@@ -654,8 +652,7 @@ public class NorvitiaAdSystem : MonoBehaviour
 
     void eventIronsourceInterstitialLoadFailedEvent(SupersonicError error)
     {
-        float currentTime = Time.time;
-        float timeSpent = currentTime - timeRequestedInterstitial;
+        float timeSpent = Time.time - timeRequestedInterstitial;
         Debug.Log("eventIronsourceInterstitialLoadFailedEvent: " + timeSpent + ", " + error);
         ironsourceCachedInterstitial = false;
         FailedLoadInterstitial(AD_SYSTEM_IRONSOURCE);
@@ -704,8 +701,7 @@ public class NorvitiaAdSystem : MonoBehaviour
 
     private void eventAdmobReceivedInterstitialAd()
     {
-        float currentTime = Time.time;
-        float timeSpent = currentTime - timeRequestedInterstitial;
+        float timeSpent = Time.time - timeRequestedInterstitial;
         Debug.Log("eventAdmobReceivedInterstitialAd: " + timeSpent);
         admobCachedInterstitial = true;
         if (showInterstitialAfterLoad)
@@ -724,8 +720,7 @@ public class NorvitiaAdSystem : MonoBehaviour
 
     private void eventAdmobFailedToReceiveInterstitialAd(string error)
     {
-        float currentTime = Time.time;
-        float timeSpent = currentTime - timeRequestedInterstitial;
+        float timeSpent = Time.time - timeRequestedInterstitial;
         Debug.Log("eventAdmobFailedToReceiveInterstitialAd: " + timeSpent + ", " + error);
         admobCachedInterstitial = false;
         FailedLoadInterstitial(AD_SYSTEM_ADMOB);

@@ -374,7 +374,7 @@ public class PacksBehaviour : com.norvitia.global.NorvitiaPanel
     /// </summary>
     private string GetTodaysDailyItemString()
     {
-        string ret = GetTodaysDailyItem().ToString().PadLeft(3, '0');
+        string ret;
 
         DailyCustomItem dci = FindDailyCustomItem("");
         if (dci != null)
@@ -1042,7 +1042,7 @@ public class PacksBehaviour : com.norvitia.global.NorvitiaPanel
 
         pg.trans.parent = pf.TransformItems;
         pg.trans.name = "Item-" + currentlyAdded.ToString().PadLeft(3, '0');
-        pg.trans.localPosition = new Vector3(currentlyAdded * PACK_FEATURED_GROUP_WIDTH * 2, 0, 0); ;
+        pg.trans.localPosition = new Vector3(currentlyAdded * PACK_FEATURED_GROUP_WIDTH * 2, 0, 0);
 
         pdg.FeatureHeader = Globals.TextManager.GetText("PACK " + pdg.ID);
 
@@ -1821,7 +1821,7 @@ public class PacksBehaviour : com.norvitia.global.NorvitiaPanel
             // stays set until ShowPuzzle clears it.
             if (SceneMain.Instance.TheLoadingGameBehaviour.PanelState == com.norvitia.global.NorvitiaPanel.PANEL_STATE.SHOWING)
             {
-                (SceneMain.Instance.TheLoadingGameBehaviour as LoadingGameBehaviour).DownloadFinished();
+                SceneMain.Instance.TheLoadingGameBehaviour.DownloadFinished();
             }
         }
 
@@ -2030,11 +2030,11 @@ public class PacksBehaviour : com.norvitia.global.NorvitiaPanel
         Color[] rpixels = result.GetPixels(0);
         // This reduces to 1 / targetWidth. For a width of 4, u takes the values 0, 0.25, 0.5 and
         // 0.75.
-        float incX = (1.0f / (float)source.width) * ((float)source.width / (float)targetWidth);
-        float incY = (1.0f / (float)source.height) * ((float)source.height / (float)targetHeight);
+        float incX = (1.0f / source.width) * ((float)source.width / targetWidth);
+        float incY = (1.0f / source.height) * ((float)source.height / targetHeight);
         for (int px = 0; px < rpixels.Length; px++)
         {
-            rpixels[px] = source.GetPixelBilinear(incX * ((float)px % targetWidth), incY * ((float)Mathf.Floor(px / targetWidth)));
+            rpixels[px] = source.GetPixelBilinear(incX * ((float)px % targetWidth), incY * Mathf.Floor(px / targetWidth));
         }
         result.SetPixels(rpixels, 0);
         result.Apply();

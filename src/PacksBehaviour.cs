@@ -1181,7 +1181,7 @@ public class PacksBehaviour : com.norvitia.global.NorvitiaPanel
         ph.LabelHeader.maxChars = text.Length;
         ph.LabelHeader.Commit();
 
-        string free = "";
+        string progressText = "";
         if (pdg != null)
         {
             int percentage = 0;
@@ -1207,13 +1207,13 @@ public class PacksBehaviour : com.norvitia.global.NorvitiaPanel
             percentage = (int)((float)percentage / (pdg.ListChildren.Count * 3) * 100f);
             if (percentage >= 1)
             {
-                free = percentage.ToString() + "%";
+                progressText = percentage.ToString() + "%";
             }
 
         }
 
-        ph.LabelProgress.text = free;
-        ph.LabelProgress.maxChars = free.Length;
+        ph.LabelProgress.text = progressText;
+        ph.LabelProgress.maxChars = progressText.Length;
         ph.LabelProgress.Commit();
 
         NumItems++;
